@@ -1421,19 +1421,6 @@ namespace NextGenLib
             return appConfig;
         }
 
-        /// <summary>
-        /// A "0" byte produces an empty string, so NUL padding adds nothing to the name.
-        /// </summary>
-        private string GetNameFromBuffer(string str)
-        {
-            string name=string.Empty;
-                if(str!="0")
-                {
-                name = Convert.ToChar(int.Parse(str)).ToString();
-                }
-            return name;
-        }
-
         private string GetPropertyValuefromBuffer(byte[] byteData, int i)
         {
                 string Value = string.Empty;

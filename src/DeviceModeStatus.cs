@@ -1,0 +1,9 @@
+namespace NextGenLib
+{
+    public enum DeviceModeStatus
+    {
+        BootMode,
+        AppMode,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace NextGenLib
+{
+    public enum ResponseStatus
+    {
+        Success,
+        Failure
+    }
+}

@@ -1,0 +1,7 @@
+namespace NextGenLib
+{
+    public class UserAuthentication
+    {
+        public byte Status { get; set; }
+    }
+}
