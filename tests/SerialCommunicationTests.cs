@@ -55,6 +55,18 @@ namespace NextGenLib.Tests
                 voltage >> 8, voltage & 0xFF, 0x01, 0x02, 3, BitConverter.GetBytes(1.5f), 4, 21, "\r\n");
         }
 
+        /// <summary>
+        /// The values of SensorRecord(5, 23.5f, 3650).
+        /// </summary>
+        private static void AssertFirstRecord(SensorData record)
+        {
+            Assert.Equal("3/9/24", record.Date);
+            Assert.Equal("14:5:30", record.Time);
+            Assert.Equal(new[] { 23.5f, 45.25f, 1.5f }, new[] { record.Temperature, record.Humidity, record.H2SData });
+            Assert.Equal(new ushort[] { 3650, 258 }, new[] { record.BatteryVoltage, record.BatteryPercentage });
+            Assert.Equal(new byte[] { 1, 3, 4, 21 }, new[] { record.TempUnit, record.SensorDiag, record.AlarmStatus, record.SignalStrength });
+        }
+
         private static byte[] Property(byte marker, string text)
         {
             return Bytes(marker, text.Length, text.PadRight(26, '\0'));
@@ -220,12 +232,7 @@ namespace NextGenLib.Tests
                 Property(0xF1, "SN1234"), Property(0xF2, "1.0.7"), Property(0xF3, "SITE9"));
             DeviceLoggerData data = csvCall ? serial.ParseCsvSensorData(frame) : serial.ParseSensorData(frame);
             Assert.Equal(2, data.SensorDataList.Count);
-            SensorData first = data.SensorDataList[0];
-            Assert.Equal("3/9/24", first.Date);
-            Assert.Equal("14:5:30", first.Time);
-            Assert.Equal(new[] { 23.5f, 45.25f, 1.5f }, new[] { first.Temperature, first.Humidity, first.H2SData });
-            Assert.Equal(new ushort[] { 3650, 258 }, new[] { first.BatteryVoltage, first.BatteryPercentage });
-            Assert.Equal(new byte[] { 1, 3, 4, 21 }, new[] { first.TempUnit, first.SensorDiag, first.AlarmStatus, first.SignalStrength });
+            AssertFirstRecord(data.SensorDataList[0]);
             Assert.Equal("14:15:30", data.SensorDataList[1].Time);
             Assert.Equal(-4.75f, data.SensorDataList[1].Temperature);
             Assert.Equal(3642, data.SensorDataList[1].BatteryVoltage);
@@ -252,11 +259,7 @@ namespace NextGenLib.Tests
         {
             DeviceLoggerData data = serial.ParseCsvSensorData(Frame(0x0A, Csv(Property(0xF1, "SN77")), Csv(SensorRecord(5, 23.5f, 3650))));
             Assert.Equal("SN77", data.SerialNumber);
-            SensorData record = Assert.Single(data.SensorDataList);
-            Assert.Equal("3/9/24 14:5:30", record.Date + " " + record.Time);
-            Assert.Equal(new[] { 23.5f, 45.25f, 1.5f }, new[] { record.Temperature, record.Humidity, record.H2SData });
-            Assert.Equal(new ushort[] { 3650, 258 }, new[] { record.BatteryVoltage, record.BatteryPercentage });
-            Assert.Equal(new byte[] { 1, 3, 4, 21 }, new[] { record.TempUnit, record.SensorDiag, record.AlarmStatus, record.SignalStrength });
+            AssertFirstRecord(Assert.Single(data.SensorDataList));
         }
 
         [Theory]
