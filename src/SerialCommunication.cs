@@ -1209,6 +1209,9 @@ namespace NextGenLib
                                 string slen = buffer[buf].ToString();
                                 short len1;
                                 len1 = short.Parse(slen);
+                                // As in the binary layout, only the first non-empty value of each
+                                // property is kept: a repeated record reads no characters.
+                                if (!string.IsNullOrEmpty(LoggerData.SerialNumber)) len1 = 0;
                                 // In this layout, meaningful bytes sit at every second position.
                                 // Character i of the property is therefore read at offset 2*i from
                                 // the length byte, so a length of 4 reads offsets 2, 4, 6 and 8.
@@ -1228,6 +1231,7 @@ namespace NextGenLib
                                 buf = buf + 2;
                                 slen = buffer[buf].ToString();
                                 len1 = short.Parse(slen);
+                                if (!string.IsNullOrEmpty(LoggerData.FWVersion)) len1 = 0;
                                 for (int i = 2; i <= (len1 * 2); i = i + 2)
                                 {
                                     LoggerData.FWVersion += Utilities.GetNameFromBuffer(buffer[buf + i].ToString());
@@ -1239,15 +1243,17 @@ namespace NextGenLib
                                 buf = buf + 2;
                                 slen = buffer[buf].ToString();
                                 len1 = short.Parse(slen);
+                                if (!string.IsNullOrEmpty(LoggerData.SiteId)) len1 = 0;
                                 for (int i = 2; i <= (len1 * 2); i = i + 2)
                                 {
                                     LoggerData.SiteId += Utilities.GetNameFromBuffer(buffer[buf + i].ToString());
                                 }
                                 buf = buf + 54;
                                 break;
-                            // 0xF4 is skipped without reading any of its content, using the same
-                            // 56-byte step as the other properties.
+                            // 0xF4, and any other marker above 240, is skipped without reading any
+                            // of its content, using the same 56-byte step as the other properties.
                             case 0xF4:
+                            default:
                                 buf = buf + 2;
                                 buf = buf + 54;
                                 break;

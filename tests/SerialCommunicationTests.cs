@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using NextGenLib;
 using Xunit;
 
@@ -254,10 +255,13 @@ namespace NextGenLib.Tests
             Assert.Contains("2024-03-09 14:05:30 Off: 10 Inst: 500 Log: 490 Lithium", SerialCommunication.BatcParser.BatCLogLines);
         }
 
-        [Fact]
-        public void ParseCsvSensorDataReadsEverySecondByte()
+        // An unknown marker above 240 (0xF5) is skipped as a property, so the loop goes on, and
+        // a repeated 0xF1 keeps the first serial number.
+        [Fact(Timeout = 10000)]
+        public async Task ParseCsvSensorDataReadsEverySecondByte()
         {
-            DeviceLoggerData data = serial.ParseCsvSensorData(Frame(0x0A, Csv(Property(0xF1, "SN77")), Csv(SensorRecord(5, 23.5f, 3650))));
+            DeviceLoggerData data = await Task.Run(() => serial.ParseCsvSensorData(Frame(0x0A, Csv(Property(0xF1, "SN77")),
+                Csv(Property(0xF5, "X")), Csv(Property(0xF1, "SN88")), Csv(SensorRecord(5, 23.5f, 3650)))));
             Assert.Equal("SN77", data.SerialNumber);
             AssertFirstRecord(Assert.Single(data.SensorDataList));
         }
