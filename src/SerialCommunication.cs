@@ -10,7 +10,6 @@ namespace NextGenLib
         public DeviceConfiguration.FactoryConfig ParseFactoryConfigData(byte[] buffer)
         {
             int bufIndex = 6;
-            ushort length = (ushort)(buffer[2] + 3);
             DeviceConfiguration.FactoryConfig fconfig = new DeviceConfiguration.FactoryConfig();
             // Command 0x05 carries the factory settings. Any other command returns a FactoryConfig
             // with every field left at its default.
@@ -123,13 +122,11 @@ namespace NextGenLib
         public DeviceConfiguration.UserConfiguration ParseUserConfigDataOld(byte[] buffer)
         { 
             int bufIndex = 6;
-            ushort length = (ushort)(buffer[2] + 3);
             DeviceConfiguration.UserConfiguration userConfig = new DeviceConfiguration.UserConfiguration();
             if (buffer[5] == 0x07)
             {
-                string str = buffer[bufIndex].ToString();
+                string str;
                 int len;
-                char i1 = Convert.ToChar(int.Parse(str));
                 userConfig.UserName = string.Empty;
                 // Unlike the tagged layout, the 5 characters start at the current index itself,
                 // with no tag byte in front.
@@ -138,8 +135,6 @@ namespace NextGenLib
                     userConfig.UserName += Utilities.GetNameFromBuffer(buffer[bufIndex + i].ToString());
                 }
                 bufIndex += 5; 
-                str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 userConfig.Password = string.Empty;
                 for (int i = 0; i < 5; i++)
                 {
@@ -147,7 +142,6 @@ namespace NextGenLib
                 }
                 bufIndex += 5; 
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SiteId = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -194,7 +188,6 @@ namespace NextGenLib
                 userConfig.BLEWakeupInterval = buffer[bufIndex];
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.BLEName = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -209,7 +202,6 @@ namespace NextGenLib
                 userConfig.ModemSignalStrength = buffer[bufIndex];
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum1 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -218,7 +210,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum2 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -227,7 +218,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum3 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -236,7 +226,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SIMPinNew = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -245,7 +234,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPPassword = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -254,7 +242,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPFilePath = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -263,7 +250,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPServerLink = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -272,7 +258,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPUserName = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -283,7 +268,6 @@ namespace NextGenLib
                 userConfig.SFTPPortNumber = (ushort)((buffer[bufIndex] << 8) | buffer[bufIndex + 1]);
                 bufIndex = bufIndex + 2;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNSetting = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -292,7 +276,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNUserName = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -301,7 +284,6 @@ namespace NextGenLib
                 }
                 bufIndex = bufIndex + len + 1;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNPassword = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -325,14 +307,12 @@ namespace NextGenLib
         {
 
             int bufIndex = 6;
-            ushort length = (ushort)(buffer[2] + 3);
             DeviceConfiguration.UserConfiguration userConfig = new DeviceConfiguration.UserConfiguration();
             if (buffer[5] == 0x07)
             {
                 string str = buffer[bufIndex].ToString();
                 int len;
                 short cmdid = short.Parse(str);
-                char i1;
                 // Tags 0 and 1 carry 5 fixed characters each. All other string tags carry a length
                 // byte.
                 if (cmdid == 0)
@@ -362,7 +342,6 @@ namespace NextGenLib
                 {
                     bufIndex++;
                     str = buffer[bufIndex].ToString();
-                    i1 = Convert.ToChar(int.Parse(str));
                     len = int.Parse(str);
                     userConfig.SiteId = string.Empty;
                     for (int i = 1; i <= len; i++)
@@ -484,7 +463,6 @@ namespace NextGenLib
                 {
                     bufIndex++;
                     str = buffer[bufIndex].ToString();
-                    i1 = Convert.ToChar(int.Parse(str));
                     len = int.Parse(str);
                     userConfig.BLEName = string.Empty;
                     for (int i = 1; i <= len; i++)
@@ -523,7 +501,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum1 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -538,7 +515,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum2 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -553,7 +529,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SMSAlarmMobileNum3 = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -568,7 +543,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 // Tag 22 fills SIMPinCurrent, which the older fixed layout never reads.
                 userConfig.SIMPinCurrent = string.Empty;
@@ -584,7 +558,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.SIMPinNew = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -615,7 +588,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPPassword = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -630,7 +602,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPFilePath = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -645,7 +616,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPServerLink = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -660,7 +630,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.FTPUserName = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -683,7 +652,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNSetting = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -698,7 +666,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNUserName = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -713,7 +680,6 @@ namespace NextGenLib
             {
                 bufIndex++;
                 str = buffer[bufIndex].ToString();
-                i1 = Convert.ToChar(int.Parse(str));
                 len = int.Parse(str);
                 userConfig.APNPassword = string.Empty;
                 for (int i = 1; i <= len; i++)
@@ -820,7 +786,6 @@ namespace NextGenLib
         public DateTimeSettings ParseDateTime(byte[] buffer)
         {
             int bufIndex = 6;
-            ushort length = (ushort)(buffer[2] + 3);
             DateTimeSettings dateTime = new DateTimeSettings();
             // Field order on the wire is hour, minute, second, weekday, month, day, year, and the
             // year is the raw byte.
@@ -845,7 +810,6 @@ namespace NextGenLib
     
         public DeviceLoggerData ParseSensorData(byte[] buffer)
         {
-            List<SensorData> sensorDatalist = new List<SensorData>();
             DeviceLoggerData loggerData = new DeviceLoggerData();
             int length = buffer.Length;
 
@@ -860,7 +824,6 @@ namespace NextGenLib
 
         public DeviceLoggerData ParseCsvSensorData(byte[] buffer)
         {
-            List<SensorData> sensorDatalist = new List<SensorData>();
             DeviceLoggerData loggerData = new DeviceLoggerData();
             int length = buffer.Length;
             ushort dataLength = (ushort)(buffer[2] + 3);
@@ -897,7 +860,6 @@ namespace NextGenLib
         public ProductInfo ParseProductInfo(byte[] buffer)
         {
             int bufIndex = 6;
-            ushort length = (ushort)(buffer[2] + 3);
             ProductInfo productInfo = new ProductInfo();
             // The command byte is formatted as two hex digits and then trimmed, so this test is
             // equivalent to buffer[5] == 0x11.
@@ -1301,7 +1263,6 @@ namespace NextGenLib
                         buf = buf + 4;
                         sensorData.BatteryPercentage = (ushort)((buffer[buf] << 8) | buffer[buf + 2]);
                         buf = buf + 4;
-                        short sismin = buffer[buf];
                         sensorData.SensorDiag = buffer[buf];
                         buf = buf + 2;
                         byte[] singleData2 = new byte[4];
@@ -1311,7 +1272,6 @@ namespace NextGenLib
                         singleData2[3] = buffer[buf + 6];
                         sensorData.H2SData = (float)Utilities.ByteToSingle(singleData2);
                         buf = buf + 8;
-                        short alarm = buffer[buf];
                         sensorData.AlarmStatus = buffer[buf];
                         buf = buf + 2;
                         sensorData.SignalStrength = buffer[buf];
@@ -1347,20 +1307,16 @@ namespace NextGenLib
         {
             List<SensorData> sensorDatalist = new List<SensorData>();
             SensorData sensorData;
-            ushort length = (ushort)(buffer[2] - 6);
             int buf,lenghth;
             int BufferLength = buffer.Length;
-            // This start index is overwritten immediately by the checks that follow. Index 17 is
-            // used only when a '(' at index 11 and a newline at index 16 mark a multi-record
-            // reply.
-            buf = BufferLength == 11 ? 6 : 17;//For Multiple Data SensorDataResp buf should be 17
+            // Index 17 is used only when a '(' at index 11 and a newline at index 16 mark a
+            // multi-record reply.
             if (BufferLength == 11)
                 buf = 6;
             else if (BufferLength > 11 && (buffer[11] == 0x28 && buffer[16] == 0x0A))
                 buf = 17;
             else
                 buf = 6;
-            length = (ushort)(buffer[2] - 6);
             // Decoding stops 20 bytes before the end of the buffer. A single 11-byte frame yields
             // the bound 1, so the loop body never runs.
             lenghth = BufferLength > 11 ? BufferLength - 20 : 1;
@@ -1376,22 +1332,18 @@ namespace NextGenLib
                     if (buffer[buf + 2] == 41 && (buf + 2) < lenghth && (buffer[buf + 3] == 40 && buffer[buf + 8] == 10))
                         buf = buf + 9;
                     sensorData = new SensorData();
-                    string str = string.Empty;
-                    str = GetPropertyValuefromBuffer(buffer, buf);
+                    string str = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.Date = str;
                     // Each field is comma- or line-terminated text. The extra 1 skips the
                     // terminator itself.
                     buf = buf + str.Length + 1;
-                    string str1 = string.Empty;
-                    str1 = GetPropertyValuefromBuffer(buffer, buf);
+                    string str1 = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.Time = str1;
                     buf = buf + str1.Length + 1;
-                    string str2 = string.Empty;
-                    str2 = GetPropertyValuefromBuffer(buffer, buf);
+                    string str2 = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.Temperature = float.Parse(str2);
                     buf = buf + str2.Length + 1;
-                    string str3 = string.Empty;
-                    str3 = GetPropertyValuefromBuffer(buffer, buf);
+                    string str3 = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.Humidity = float.Parse(str3);
                     buf = buf + str3.Length + 1;
 
@@ -1422,7 +1374,6 @@ namespace NextGenLib
 
         private DeviceConfiguration ParseData(byte[] buffer)
         {
-            ushort length = (ushort)(buffer[2] + 3);
             DeviceConfiguration appConfig = new DeviceConfiguration();
             return appConfig;
         }
