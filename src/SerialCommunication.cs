@@ -170,7 +170,7 @@ namespace NextGenLib
                 singleData[1] = buffer[bufIndex + 1];
                 singleData[2] = buffer[bufIndex + 2];
                 singleData[3] = buffer[bufIndex + 3];
-                userConfig.CalibrationGasValue = (float)Utilities.ByteToSingle(singleData);
+                userConfig.CalibrationGasValue = Utilities.ByteToSingle(singleData);
                 bufIndex = bufIndex + 4;
 
                 userConfig.H2SGas = buffer[bufIndex];
@@ -397,7 +397,7 @@ namespace NextGenLib
                     singleData[1] = buffer[bufIndex + 1];
                     singleData[2] = buffer[bufIndex + 2];
                     singleData[3] = buffer[bufIndex + 3];
-                    userConfig.CalibrationGasValue = (float)Utilities.ByteToSingle(singleData);
+                    userConfig.CalibrationGasValue = Utilities.ByteToSingle(singleData);
                     bufIndex = bufIndex + 4;
                 }
 
@@ -1085,7 +1085,7 @@ namespace NextGenLib
             // Temp (4 bytes float)
             var tmpBytes = new byte[4];
             Buffer.BlockCopy(buffer, p, tmpBytes, 0, 4);
-            sd.Temperature = (float)Utilities.ByteToSingle(tmpBytes);
+            sd.Temperature = Utilities.ByteToSingle(tmpBytes);
             p += 4;
 
             // Temp unit (1)
@@ -1094,7 +1094,7 @@ namespace NextGenLib
             // Humidity (4 bytes float)
             var humBytes = new byte[4];
             Buffer.BlockCopy(buffer, p, humBytes, 0, 4);
-            sd.Humidity = (float)Utilities.ByteToSingle(humBytes);
+            sd.Humidity = Utilities.ByteToSingle(humBytes);
             p += 4;
 
             // Battery V (2), %, diag (1)
@@ -1105,7 +1105,7 @@ namespace NextGenLib
             // H2S (4 bytes float)
             var h2sBytes = new byte[4];
             Buffer.BlockCopy(buffer, p, h2sBytes, 0, 4);
-            sd.H2SData = (float)Utilities.ByteToSingle(h2sBytes);
+            sd.H2SData = Utilities.ByteToSingle(h2sBytes);
             p += 4;
 
                     sd.AlarmStatus = buffer[p++];
@@ -1245,7 +1245,7 @@ namespace NextGenLib
                         singleData[1] = buffer[buf + 2];
                         singleData[2] = buffer[buf + 4];
                         singleData[3] = buffer[buf + 6];
-                        sensorData.Temperature = (float)Utilities.ByteToSingle(singleData);
+                        sensorData.Temperature = Utilities.ByteToSingle(singleData);
                         buf = buf + 8;
                         sensorData.TempUnit = buffer[buf];
                         buf = buf + 2;
@@ -1255,7 +1255,7 @@ namespace NextGenLib
                         singleData1[2] = buffer[buf + 4];
                         singleData1[3] = buffer[buf + 6];
 
-                        sensorData.Humidity = (float)Utilities.ByteToSingle(singleData1);
+                        sensorData.Humidity = Utilities.ByteToSingle(singleData1);
                         buf = buf + 8;
                         // The 16-bit values combine two data bytes that are two positions apart,
                         // high byte first.
@@ -1270,7 +1270,7 @@ namespace NextGenLib
                         singleData2[1] = buffer[buf + 2];
                         singleData2[2] = buffer[buf + 4];
                         singleData2[3] = buffer[buf + 6];
-                        sensorData.H2SData = (float)Utilities.ByteToSingle(singleData2);
+                        sensorData.H2SData = Utilities.ByteToSingle(singleData2);
                         buf = buf + 8;
                         sensorData.AlarmStatus = buffer[buf];
                         buf = buf + 2;
