@@ -1162,7 +1162,7 @@ namespace NextGenLib
                         buf = buf + 9;
                     // Values above 240 (0xF1 and up) are property markers. Everything else is
                     // taken as the year byte of a sensor record.
-                    if (Utilities.ConvertHexaToDecimal(buffer[buf].ToString()) > 240)
+                    if (Utilities.ParseDecimal(buffer[buf].ToString()) > 240)
                     {
                         switch (buffer[buf])
                         {
@@ -1307,7 +1307,7 @@ namespace NextGenLib
         {
             List<SensorData> sensorDatalist = new List<SensorData>();
             SensorData sensorData;
-            int buf,lenghth;
+            int buf,StopIndex;
             int BufferLength = buffer.Length;
             // Index 17 is used only when a '(' at index 11 and a newline at index 16 mark a
             // multi-record reply.
@@ -1319,17 +1319,17 @@ namespace NextGenLib
                 buf = 6;
             // Decoding stops 20 bytes before the end of the buffer. A single 11-byte frame yields
             // the bound 1, so the loop body never runs.
-            lenghth = BufferLength > 11 ? BufferLength - 20 : 1;
+            StopIndex = BufferLength > 11 ? BufferLength - 20 : 1;
             if (buffer[5] == 0x0A && BufferLength > 11)
             {
-                while (buf < lenghth)
+                while (buf < StopIndex)
                 {
                     //**** For Checking Completion Of Data & The Additional Junk Byte *********
-                    if (buffer[buf + 2] == 41 && buf + 2 == lenghth)
+                    if (buffer[buf + 2] == 41 && buf + 2 == StopIndex)
                     {
                         break;
                     }
-                    if (buffer[buf + 2] == 41 && (buf + 2) < lenghth && (buffer[buf + 3] == 40 && buffer[buf + 8] == 10))
+                    if (buffer[buf + 2] == 41 && (buf + 2) < StopIndex && (buffer[buf + 3] == 40 && buffer[buf + 8] == 10))
                         buf = buf + 9;
                     sensorData = new SensorData();
                     string str = GetPropertyValuefromBuffer(buffer, buf);

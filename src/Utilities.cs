@@ -32,7 +32,7 @@ namespace NextGenLib
         /// <summary>
         /// The caller passes a byte's decimal text, so this is the number that text stands for.
         /// </summary>
-        public static int ConvertHexaToDecimal(string str)
+        public static int ParseDecimal(string str)
         {
             return int.Parse(str);
         }
