@@ -989,7 +989,7 @@ namespace NextGenLib
                 // Property, event, battery-change and sensor records all advance by the same 28
                 // bytes from their marker. Record boundaries only line up if every record type
                 // keeps this same step.
-                buf = idx + 26;   // existing hop: one record
+                buf = idx + 26;   // one record
                 buf += 2;
                 continue;         // do NOT parse temp/humidity/etc. for F-records
             }
