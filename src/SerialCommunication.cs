@@ -861,10 +861,7 @@ namespace NextGenLib
         {
             int bufIndex = 6;
             ProductInfo productInfo = new ProductInfo();
-            // The command byte is formatted as two hex digits and then trimmed, so this test is
-            // equivalent to buffer[5] == 0x11.
-            string command = Convert.ToString(buffer[5], 16).PadLeft(2, '0').PadRight(3, ' ');
-            if (command.Trim().ToUpper() == "11")
+            if (buffer[5] == 0x11)
             {
                 string str = buffer[bufIndex].ToString();
                 // Product tags 0xF1 to 0xF3 must appear in that order, each followed by a
