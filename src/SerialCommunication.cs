@@ -1378,13 +1378,11 @@ namespace NextGenLib
         private string GetPropertyValuefromBuffer(byte[] byteData, int i)
         {
                 string Value = string.Empty;
-                int count = 0;
                 int j = 0;
                 // The scan has no bound other than a terminator. If none of ',', '\n' or '\r' is
                 // found, indexing past the end throws.
                 while (true)
                 {
-                    count = count + 1;
                     string str = Utilities.GetNameFromBuffer(byteData[i + j].ToString());
                     if (str == "," || str == "\n" || str == "\r")
                     {
