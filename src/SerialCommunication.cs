@@ -1237,22 +1237,22 @@ namespace NextGenLib
                         short Sec = buffer[buf];
                         buf = buf + 2;
                         sensorData.Time = Hr.ToString() + ":" + Min.ToString() + ":" + Sec.ToString();
-                        byte[] singleData = new byte[4];
-                        singleData[0] = buffer[buf];
-                        singleData[1] = buffer[buf + 2];
-                        singleData[2] = buffer[buf + 4];
-                        singleData[3] = buffer[buf + 6];
-                        sensorData.Temperature = Utilities.ByteToSingle(singleData);
+                        byte[] temperatureBytes = new byte[4];
+                        temperatureBytes[0] = buffer[buf];
+                        temperatureBytes[1] = buffer[buf + 2];
+                        temperatureBytes[2] = buffer[buf + 4];
+                        temperatureBytes[3] = buffer[buf + 6];
+                        sensorData.Temperature = Utilities.ByteToSingle(temperatureBytes);
                         buf = buf + 8;
                         sensorData.TempUnit = buffer[buf];
                         buf = buf + 2;
-                        byte[] singleData1 = new byte[4];
-                        singleData1[0] = buffer[buf];
-                        singleData1[1] = buffer[buf + 2];
-                        singleData1[2] = buffer[buf + 4];
-                        singleData1[3] = buffer[buf + 6];
+                        byte[] humidityBytes = new byte[4];
+                        humidityBytes[0] = buffer[buf];
+                        humidityBytes[1] = buffer[buf + 2];
+                        humidityBytes[2] = buffer[buf + 4];
+                        humidityBytes[3] = buffer[buf + 6];
 
-                        sensorData.Humidity = Utilities.ByteToSingle(singleData1);
+                        sensorData.Humidity = Utilities.ByteToSingle(humidityBytes);
                         buf = buf + 8;
                         // The 16-bit values combine two data bytes that are two positions apart,
                         // high byte first.
@@ -1262,12 +1262,12 @@ namespace NextGenLib
                         buf = buf + 4;
                         sensorData.SensorDiag = buffer[buf];
                         buf = buf + 2;
-                        byte[] singleData2 = new byte[4];
-                        singleData2[0] = buffer[buf];
-                        singleData2[1] = buffer[buf + 2];
-                        singleData2[2] = buffer[buf + 4];
-                        singleData2[3] = buffer[buf + 6];
-                        sensorData.H2SData = Utilities.ByteToSingle(singleData2);
+                        byte[] h2sBytes = new byte[4];
+                        h2sBytes[0] = buffer[buf];
+                        h2sBytes[1] = buffer[buf + 2];
+                        h2sBytes[2] = buffer[buf + 4];
+                        h2sBytes[3] = buffer[buf + 6];
+                        sensorData.H2SData = Utilities.ByteToSingle(h2sBytes);
                         buf = buf + 8;
                         sensorData.AlarmStatus = buffer[buf];
                         buf = buf + 2;
