@@ -1329,38 +1329,38 @@ namespace NextGenLib
                     if (buffer[buf + 2] == 41 && (buf + 2) < StopIndex && (buffer[buf + 3] == 40 && buffer[buf + 8] == 10))
                         buf = buf + 9;
                     sensorData = new SensorData();
-                    string str = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.Date = str;
+                    string date = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.Date = date;
                     // Each field is comma- or line-terminated text. The extra 1 skips the
                     // terminator itself.
-                    buf = buf + str.Length + 1;
-                    string str1 = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.Time = str1;
-                    buf = buf + str1.Length + 1;
-                    string str2 = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.Temperature = float.Parse(str2);
-                    buf = buf + str2.Length + 1;
-                    string str3 = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.Humidity = float.Parse(str3);
-                    buf = buf + str3.Length + 1;
+                    buf = buf + date.Length + 1;
+                    string time = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.Time = time;
+                    buf = buf + time.Length + 1;
+                    string temperature = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.Temperature = float.Parse(temperature);
+                    buf = buf + temperature.Length + 1;
+                    string humidity = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.Humidity = float.Parse(humidity);
+                    buf = buf + humidity.Length + 1;
 
-                    string str4 = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.BatteryVoltage = ushort.Parse(str4);
-                    buf = buf + str4.Length + 1;
-                    string str5 = GetPropertyValuefromBuffer(buffer, buf);
-                    sensorData.BatteryPercentage = ushort.Parse(str5);
-                    buf = buf + str5.Length + 1;
-                    string str6 = GetPropertyValuefromBuffer(buffer, buf);
+                    string batteryVoltage = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.BatteryVoltage = ushort.Parse(batteryVoltage);
+                    buf = buf + batteryVoltage.Length + 1;
+                    string batteryPercentage = GetPropertyValuefromBuffer(buffer, buf);
+                    sensorData.BatteryPercentage = ushort.Parse(batteryPercentage);
+                    buf = buf + batteryPercentage.Length + 1;
+                    string sensorDiag = GetPropertyValuefromBuffer(buffer, buf);
                     // The text of these three fields is used only to advance the index. The stored
                     // value is the raw first byte of the field.
                     sensorData.SensorDiag = buffer[buf];
-                    buf = buf + str6.Length + 1;
-                    string str8 = GetPropertyValuefromBuffer(buffer, buf);
+                    buf = buf + sensorDiag.Length + 1;
+                    string alarmStatus = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.AlarmStatus = buffer[buf];
-                    buf = buf + str8.Length + 1;
-                    string str9 = GetPropertyValuefromBuffer(buffer, buf);
+                    buf = buf + alarmStatus.Length + 1;
+                    string signalStrength = GetPropertyValuefromBuffer(buffer, buf);
                     sensorData.SignalStrength = buffer[buf];
-                    buf = buf + str9.Length + 1;
+                    buf = buf + signalStrength.Length + 1;
                     // The additional byte skipped here follows the last field's terminator.
                     buf++;
                     sensorDatalist.Add(sensorData);
