@@ -8,11 +8,11 @@ namespace NextGenLib
         /// </summary>
         public static string GetNameFromBuffer(string str)
         {
-            string name=string.Empty;
-                if(str!="0")
-                {
+            string name = string.Empty;
+            if (str != "0")
+            {
                 name = Convert.ToChar(int.Parse(str)).ToString();
-                }
+            }
             return name;
         }
 
